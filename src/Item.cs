@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Item : MonoBehaviour {
+
+	public string SKU;
+
+	public void ChangeToThis()
+    {
+        FindObjectOfType<ShopGoodsInfo>().LoadInfo(SKU);
+    }
+}

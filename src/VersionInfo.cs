@@ -1,0 +1,69 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+using System;
+using System.Text.RegularExpressions;
+
+public class VersionInfo : MonoBehaviour
+{
+	public Text version;
+    string packagename = string.Empty;
+
+    static bool FirstRun = false;
+	void Start () 
+	{
+        if (FirstRun)
+        {
+            version.text = string.Empty;
+            return;
+        }
+
+        FirstRun = true;
+
+        AndroidAppInfoLoader.ActionPacakgeInfoLoaded += OnPackageInfoLoaded;
+        SA_Singleton<AndroidAppInfoLoader>.Instance.LoadPackageInfo();
+	}
+
+    private void OnPackageInfoLoaded(PackageAppInfo info)
+    {
+        Debug.Log("Loaded info");
+        AndroidAppInfoLoader.ActionPacakgeInfoLoaded -= OnPackageInfoLoaded;
+        //success
+        packagename = info.packageName;
+        version.text = "v" + info.versionName + " build " + info.versionCode;
+        if(Application.internetReachability!=NetworkReachability.NotReachable)
+            StartCoroutine(VersionCheck(Convert.ToSingle(info.versionName)));
+    }
+
+    IEnumerator VersionCheck(float currentversion)
+    {
+            WWW playmarketsite = new WWW("https://play.google.com/store/apps/details?id=" + packagename);
+            yield return playmarketsite;
+            string versionnumber = Regex.Match(Regex.Match(playmarketsite.text, @"softwareVersion.{1,10}</div>").Value, @"\d+\.\d+").Value;
+
+            Debug.Log("Current version is " + currentversion);
+            Debug.Log("Available version is " + versionnumber);
+
+            if (versionnumber.Length > 0)
+            {
+                if (Convert.ToSingle(versionnumber) - currentversion > Mathf.Epsilon)
+                {
+                    Debug.Log("Update needed");
+                    AndroidDialog dialog = AndroidDialog.Create("Update available", "Please update app via Google Play", "Update", "Cancel");
+                    dialog.ActionComplete += onDialogClose;
+                }
+            }
+            else
+            {
+                Debug.Log("Cannot parse version number " + Regex.Match(playmarketsite.text, @"softwareVersion.{1,10}</div>").Value);
+            }
+    }
+    private void onDialogClose(AndroidDialogResult result)
+    {
+        if (result == AndroidDialogResult.YES)
+        {
+            Application.OpenURL("https://play.google.com/store/apps/details?id=" + packagename);
+        }
+    }
+	
+}
