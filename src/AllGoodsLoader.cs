@@ -92,14 +92,14 @@ public class AllGoodsLoader : MonoBehaviour {
             Equip.SetActive(s.isPurchased);
 
             //setup 3d for shop
-            GameObject Weapon = Instantiate(s.Root3D) as GameObject;
-            s.weapon = Weapon.GetComponent<Weapon>();
-            Weapon.GetComponent<Weapon>().enabled = false;
-            Weapon.transform.position = Vector3.zero;
+            GameObject Weapon3D = Instantiate(s.Root3D) as GameObject;
+            s.weapon = Weapon3D.GetComponent<Weapon>();
+            Weapon3D.GetComponent<Weapon>().enabled = false;
+            Weapon3D.transform.position = Vector3.zero;
 
             GameObject Pivot = new GameObject(s.Root3D.name + "_pivot");
-            Pivot.transform.position = GetPivotAndHideHands(Weapon);
-            Weapon.transform.SetParent(Pivot.transform);
+            Pivot.transform.position = GetPivotAndHideHands(Weapon3D);
+            Weapon3D.transform.SetParent(Pivot.transform);
 
             Pivot.transform.SetParent(WeaponRoot);
             Pivot.transform.localPosition = Vector3.zero;
@@ -131,7 +131,7 @@ public class AllGoodsLoader : MonoBehaviour {
 				break;
 			}
 			
-			Pivot.transform.localScale = Vector3.one * (scale / GetZSize(Weapon));
+			Pivot.transform.localScale = Vector3.one * (scale / GetZSize(Weapon3D));
             Pivot.transform.localRotation = Quaternion.Euler(new Vector3(-10, 0, 0));
 
             s.Root3D = Pivot;
