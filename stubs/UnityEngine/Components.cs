@@ -77,7 +77,15 @@ namespace UnityEngine
         public Vector3 destination { get { return Destination; } set { SetDestination(value); } }
         public bool hasPath { get { return HasPath; } }
         public bool isOnNavMesh { get { return isActiveAndEnabled; } }
-        public float remainingDistance { get { return HasPath ? Vector3.Distance(transform.position, Destination) : 0f; } }
+        public float remainingDistance { get { return HasPath ? Way().magnitude : 0f; } }
+
+        /// <summary>The way left on the ground: the agent keeps its height on the NavMesh.</summary>
+        Vector3 Way()
+        {
+            Vector3 way = Destination - transform.position;
+            way.y = 0f;
+            return way;
+        }
 
         public bool SetDestination(Vector3 target)
         {
@@ -92,11 +100,10 @@ namespace UnityEngine
         internal void Move(float deltaTime)
         {
             if (!isActiveAndEnabled || Stopped || !HasPath) return;
-            Vector3 position = transform.position, way = Destination - position;
-            way.y = 0f;
+            Vector3 way = Way();
             if (way != Vector3.zero) transform.rotation = Quaternion.LookRotation(way);
-            transform.position = Vector3.MoveTowards(position, Destination, speed * deltaTime);
-            if (transform.position == Destination) HasPath = false;
+            transform.position = Vector3.MoveTowards(transform.position, transform.position + way, speed * deltaTime);
+            if (Way() == Vector3.zero) HasPath = false;
         }
     }
 
