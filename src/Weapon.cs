@@ -122,7 +122,8 @@ public abstract class Weapon : MonoBehaviour
 
 	void Update()
 	{
-		NextShot -= Time.deltaTime;
+		// The time to the next shot carries over from frame to frame, but does not build up while idle.
+		NextShot = Mathf.Max(NextShot - Time.deltaTime, -Time.deltaTime);
 
 		if (!Firing || Reloading || NextShot > 0)
 		{
@@ -132,7 +133,7 @@ public abstract class Weapon : MonoBehaviour
 		if (Clip > 0)
 		{
 			FireNow();
-			NextShot = ShotDelay;
+			NextShot += ShotDelay;
 		}
 
 		ReloadIfEmpty();

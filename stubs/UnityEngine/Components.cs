@@ -260,7 +260,9 @@ namespace UnityEngine
                     asset = new PhysicMaterial();
                     break;
                 case ".prefab":
+                    // A prefab saved inactive says so as Unity's prefab files do.
                     GameObject go = new GameObject(name);
+                    go.ActiveSelf = !File.ReadAllText(file).Contains("m_IsActive: 0");
                     MakeAsset(go);
                     asset = go;
                     break;

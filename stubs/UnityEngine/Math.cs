@@ -229,6 +229,8 @@ namespace UnityEngine
 
         internal static void Reset() { Generator = new System.Random(); }
 
+        public static void InitState(int seed) { Generator = new System.Random(seed); }
+
         /// <summary>Max excluded.</summary>
         public static int Range(int min, int max) { return max <= min ? min : Generator.Next(min, max); }
 

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from an empty world with its own saved data folder, as a fresh install would.
+/// </summary>
+public abstract class Play : IDisposable
+{
+	protected const float Frame = 1f / 60f;
+	protected readonly List<string> Log = new List<string>();
+
+	protected Play()
+	{
+		Engine.Clear();
+		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+		Application.logMessageReceived += (text, stack, type) => Log.Add(text);
+		UnityEngine.Random.InitState(7);
+	}
+
+	public void Dispose()
+	{
+		Engine.Clear();
+	}
+
+	protected static void Run(float seconds)
+	{
+		Engine.Frames((int)Math.Ceiling(seconds / Frame), Frame);
+	}
+
+	protected static void Online()
+	{
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+	}
+
+	/// <summary>A weapon on the player's camera, wired before it wakes as a prefab's would be.</summary>
+	protected static T Arm<T>(Scenes.Level level, ShopManager.IAPid sku) where T : Weapon
+	{
+		GameObject go = Scenes.Inactive(typeof(T).Name, level.Player.transform);
+		T weapon = Scenes.Add<T>(go, w =>
+		{
+			w.GoogleIAPKey = sku;
+			w.Muzzle = go.transform;
+			w.MuzzleFlash = Scenes.Material<PhysicMaterial>("PhysicsMaterials/MuzzleFlash");
+			w.ShotSounds.Add(AudioClip.Create("Shot", 4410, 1, 44100, false));
+		});
+		go.SetActive(true);
+		level.Player.CurrentWeapon = weapon;
+		return weapon;
+	}
+
+	/// <summary>How many effects of a kind are out of their pool.</summary>
+	protected static int Shown(string effect)
+	{
+		return Array.FindAll(Resources.FindObjectsOfTypeAll<Transform>(), t => t.name.StartsWith(effect + "_") && t.name.EndsWith("(Clone)") && t.gameObject.activeInHierarchy).Length;
+	}
+}
