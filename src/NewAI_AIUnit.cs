@@ -1007,7 +1007,7 @@ public partial class NewAI : Singleton<NewAI>
 			}
 			else
 			{
-				if (aiAgent.Patrol && WanderIterator > aiAgent.Waypoints.Count)
+				if (aiAgent.Patrol && WanderIterator >= aiAgent.Waypoints.Count)
 				{
 					WanderIterator = 0;
 				}
@@ -1060,7 +1060,7 @@ public partial class NewAI : Singleton<NewAI>
 			{
 				return;
 			}
-			if (aiAgent.Patrol)
+			if (aiAgent.Patrol && WanderT == 0f)
 			{
 				WanderIterator++;
 			}
