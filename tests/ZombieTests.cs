@@ -191,7 +191,7 @@ public class ZombieTests : Play
 		// 16 m away only the 20 m field of 15 degrees reaches: 7.5 degrees on each side.
 		AI_Agent_Enemy zombie = FarZombie();
 		zombie.transform.position = new Vector3(0, 0, 16);
-		zombie.transform.rotation = Quaternion.LookRotation(Quaternion.Euler(0, degrees, 0) * Vector3.back);
+		zombie.transform.rotation = Quaternion.LookRotation(Quaternion.Euler(0, degrees, 0) * -Vector3.forward);
 
 		Engine.Frame(Frame);
 
