@@ -424,16 +424,16 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) { Write(message, LogType.Log); }
-        public static void LogWarning(object message) { Write(message, LogType.Warning); }
-        public static void LogError(object message) { Write(message, LogType.Error); }
-        public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace, LogType.Exception); }
+        public static void Log(object message) { Write(message, string.Empty, LogType.Log); }
+        public static void LogWarning(object message) { Write(message, string.Empty, LogType.Warning); }
+        public static void LogError(object message) { Write(message, string.Empty, LogType.Error); }
+        public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception); }
 
-        static void Write(object message, LogType type)
+        static void Write(object message, string stackTrace, LogType type)
         {
             string text = message == null ? "Null" : message.ToString();
-            Console.WriteLine((type == LogType.Log ? string.Empty : type + ": ") + text);
-            Application.RaiseLog(text, type);
+            Console.WriteLine((type == LogType.Log ? string.Empty : type + ": ") + text + (string.IsNullOrEmpty(stackTrace) ? string.Empty : "\n" + stackTrace));
+            Application.RaiseLog(text, stackTrace, type);
         }
     }
 
@@ -467,9 +467,9 @@ namespace UnityEngine
             set { DataPath = value; }
         }
 
-        internal static void RaiseLog(string text, LogType type)
+        internal static void RaiseLog(string text, string stackTrace, LogType type)
         {
-            if (logMessageReceived != null) logMessageReceived(text, Environment.StackTrace, type);
+            if (logMessageReceived != null) logMessageReceived(text, stackTrace ?? string.Empty, type);
         }
 
         internal static void Reset()
