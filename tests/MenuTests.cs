@@ -26,6 +26,7 @@ public class MenuTests : Play
 		PlayerDataManager.XP = 2500;
 
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 
 		Assert.Equal(System.Environment.UserName, Menu.Login.PlayerName.text);
 		Assert.True(Menu.Login.UserInfo.activeSelf && Menu.Login.AchievementsButton.activeSelf && Menu.Login.LogoutTip.activeSelf);
@@ -38,9 +39,11 @@ public class MenuTests : Play
 		// A better score on the board comes back down.
 		GooglePlayManager.Instance.SubmitScoreById(PlayServices.GetInstance().GetLeaderboardId(PlayServices.LeaderboardId.ArenaTop), 40);
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 		Assert.False(Menu.Login.UserInfo.activeSelf);
 		Assert.True(Menu.Login.LoginTip.activeSelf);
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 		Assert.Equal(40, PlayerDataManager.Arena);
 		Assert.Equal(2500, PlayerDataManager.XP);
 	}
@@ -52,6 +55,7 @@ public class MenuTests : Play
 		PlayerDataManager.XP = 2500;
 
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 
 		Assert.Equal(0, PlayerDataManager.XP);
 		Assert.Equal(PlayerId, PlayerDataManager.PlayerName);
@@ -62,6 +66,7 @@ public class MenuTests : Play
 	public void SigningInOfflineFailsWithAMessage()
 	{
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 
 		Assert.Contains(AndroidMessage.Shown, m => m.title == "Connection required!");
 		Assert.Equal(GPConnectionState.STATE_DISCONNECTED, GooglePlayConnection.state);
@@ -78,6 +83,7 @@ public class MenuTests : Play
 		Online();
 
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 
 		Assert.Equal("Cheating detected! Have fun!", Menu.MessageBox.Message.text);
 		Assert.True(Menu.MessageBox.Box.activeSelf);
@@ -89,6 +95,7 @@ public class MenuTests : Play
 	{
 		Online();
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 		Achievement_Unlocker.GetInstance().UnlockAchievement(Achievement_Unlocker.AchievementList.achievement_break_it);
 
 		Menu.Login.ShowAchievements();
@@ -103,8 +110,10 @@ public class MenuTests : Play
 		PlayerDataManager.PlayerName = PlayerId;
 		PlayerDataManager.XP = 2500;
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 
 		Menu.Leaderboard.UpdatePlayersLeaderboard();
+		Engine.Frame(Frame);
 
 		GPGRow first = Menu.Leaderboard.transform.GetChild(0).GetComponent<GPGRow>();
 		GPGRow second = Menu.Leaderboard.transform.GetChild(1).GetComponent<GPGRow>();
@@ -117,10 +126,12 @@ public class MenuTests : Play
 
 		// The arena table shows no ranks; the time span and group buttons reload it.
 		Menu.Leaderboard.UpdateArenaLeaderboard();
+		Engine.Frame(Frame);
 		Assert.Equal(0, first.Rank.Value);
 		Assert.Equal("0", first.Score.text);
 		Menu.Leaderboard.SetWeek();
 		Menu.Leaderboard.SetFriends();
+		Engine.Frame(Frame);
 		Assert.False(Menu.Leaderboard.Week.interactable || Menu.Leaderboard.Friends.interactable);
 		Assert.True(Menu.Leaderboard.Today.interactable && Menu.Leaderboard.Global.interactable);
 		Assert.True(Menu.Leaderboard.TopArenaTitle.activeSelf);
@@ -132,9 +143,11 @@ public class MenuTests : Play
 	{
 		Online();
 		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
 		Application.internetReachability = NetworkReachability.NotReachable;
 
 		Menu.Leaderboard.UpdatePlayersLeaderboard();
+		Engine.Frame(Frame);
 
 		Assert.Equal("Network problem", AndroidMessage.Shown[AndroidMessage.Shown.Count - 1].title);
 		Assert.Equal(GPConnectionState.STATE_DISCONNECTED, GooglePlayConnection.state);

@@ -172,13 +172,14 @@ public class GooglePlayManager
         return player != null && player.playerId == playerId ? player : null;
     }
 
+    /// <summary>The service answers on the next frame.</summary>
     public void LoadLeaderBoards()
     {
-        if (ActionLeaderboardsLoaded != null) ActionLeaderboardsLoaded(Answer());
+        World.Answers.Add(() => { if (ActionLeaderboardsLoaded != null) ActionLeaderboardsLoaded(Answer()); });
     }
 
     public void LoadTopScores(string leaderboardId, GPBoardTimeSpan span, GPCollectionType collection, int maxResults)
     {
-        if (ActionScoreRequestReceived != null) ActionScoreRequestReceived(Answer());
+        World.Answers.Add(() => { if (ActionScoreRequestReceived != null) ActionScoreRequestReceived(Answer()); });
     }
 }

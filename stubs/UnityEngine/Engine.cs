@@ -18,6 +18,8 @@ namespace UnityEngine
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.frameCount++;
+            foreach (Action answer in World.Answers.ToArray()) answer();
+            World.Answers.Clear();
 
             List<Behaviour> behaviours = World.Find<Behaviour>(false);
             foreach (Behaviour b in behaviours)
@@ -53,6 +55,7 @@ namespace UnityEngine
             World.Objects.Clear();
             World.Coroutines.Clear();
             World.Pending.Clear();
+            World.Answers.Clear();
             Resources.Assets.Clear();
             Physics.Touching.Clear();
             Time.deltaTime = 0f;
@@ -101,6 +104,9 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<Object> Pending = new List<Object>();
+
+        /// <summary>Answers of outside services, delivered at the start of the next frame.</summary>
+        internal static readonly List<Action> Answers = new List<Action>();
         static readonly Dictionary<(Type, string), MethodInfo[]> Methods = new Dictionary<(Type, string), MethodInfo[]>();
 
         /// <summary>Components of type T on scene objects, active ones only unless includeInactive.</summary>
