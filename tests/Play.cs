@@ -25,6 +25,7 @@ public abstract class Play : IDisposable
 	public void Dispose()
 	{
 		Engine.Clear();
+		Directory.Delete(Application.persistentDataPath, true);
 	}
 
 	protected static void Run(float seconds)
