@@ -55,7 +55,7 @@ public class ZombieTests : Play
 		Assert.True(arm.transform.localScale.x < 0.001f);
 		Assert.Equal(1, Shown("Gore"));
 
-		// Exactly four times the health is left to the roll; a sniper rifle takes it off every time.
+		// Below that the roll decides, but a sniper rifle takes the part off every time.
 		zombie = FarZombie();
 		Arm<WeaponSniperRifle>(Level, ShopManager.IAPid.weapon_sr_l96a1);
 		Engine.Frame(Frame);
