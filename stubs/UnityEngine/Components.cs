@@ -71,8 +71,8 @@ namespace UnityEngine
         public float angularSpeed = 120f;
         public float radius = 0.5f;
         public float height = 2f;
-        Vector3 Destination;
-        bool Stopped, HasPath;
+        [NonSerialized] Vector3 Destination;
+        [NonSerialized] bool Stopped, HasPath;
 
         public Vector3 destination { get { return Destination; } set { SetDestination(value); } }
         public bool hasPath { get { return HasPath; } }
@@ -152,7 +152,7 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Component
     {
         public Transform rootBone;
-        Material Instance;
+        [NonSerialized] Material Instance;
 
         public Material material { get { return Instance = Instance ?? new Material { name = name + " (Instance)" }; } set { Instance = value; } }
     }
