@@ -39,19 +39,22 @@ public abstract class Play : IDisposable
 	}
 
 	/// <summary>A weapon on the player's camera, wired before it wakes as a prefab's would be.</summary>
-	protected static T Arm<T>(Scenes.Level level, ShopManager.IAPid sku) where T : Weapon
+	protected static Weapon Arm(Scenes.Level level, Type type, ShopManager.IAPid sku)
 	{
-		GameObject go = Scenes.Inactive(typeof(T).Name, level.Player.transform);
-		T weapon = Scenes.Add<T>(go, w =>
-		{
-			w.GoogleIAPKey = sku;
-			w.Muzzle = go.transform;
-			w.MuzzleFlash = Scenes.Material<PhysicMaterial>("PhysicsMaterials/MuzzleFlash");
-			w.ShotSounds.Add(AudioClip.Create("Shot", 4410, 1, 44100, false));
-		});
+		GameObject go = Scenes.Inactive(type.Name, level.Player.transform);
+		Weapon weapon = (Weapon)go.AddComponent(type);
+		weapon.GoogleIAPKey = sku;
+		weapon.Muzzle = go.transform;
+		weapon.MuzzleFlash = Scenes.Material<PhysicMaterial>("PhysicsMaterials/MuzzleFlash");
+		weapon.ShotSounds.Add(AudioClip.Create("Shot", 4410, 1, 44100, false));
 		go.SetActive(true);
 		level.Player.CurrentWeapon = weapon;
 		return weapon;
+	}
+
+	protected static T Arm<T>(Scenes.Level level, ShopManager.IAPid sku) where T : Weapon
+	{
+		return (T)Arm(level, typeof(T), sku);
 	}
 
 	/// <summary>How many effects of a kind are out of their pool.</summary>

@@ -28,7 +28,7 @@ public class WeaponTests : Play
 	public void FiringSpendsARoundAndHitsTheZombie(System.Type type, ShopManager.IAPid sku, string trigger, int rounds)
 	{
 		ZombieInFront();
-		Weapon weapon = (Weapon)typeof(Play).GetMethod("Arm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).MakeGenericMethod(type).Invoke(null, new object[] { Level, sku });
+		Weapon weapon = Arm(Level, type, sku);
 		if (weapon is WeaponSubMashineGun smg)
 		{
 			smg.TwoHands = true;

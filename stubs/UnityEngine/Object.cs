@@ -60,8 +60,6 @@ namespace UnityEngine
         internal bool ActiveSelf = true;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
