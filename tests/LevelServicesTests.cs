@@ -126,6 +126,7 @@ public class LevelServicesTests : Play
 		new GameObject("ErrorLogger").AddComponent<ErrorLogger>();
 
 		Debug.LogException(new System.Exception("red color broke"));
+		Thrown = null;
 		Debug.LogError("Boom");
 		Debug.LogError("After");
 

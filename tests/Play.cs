@@ -18,14 +18,22 @@ public abstract class Play : IDisposable
 	{
 		Engine.Clear();
 		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-		Application.logMessageReceived += (text, stack, type) => Log.Add(text);
+		Application.logMessageReceived += (text, stack, type) =>
+		{
+			Log.Add(text);
+			if (type == LogType.Exception) Thrown = Thrown ?? text + "\n" + stack;
+		};
 		UnityEngine.Random.InitState(7);
 	}
+
+	/// <summary>What the game's messages threw during the test; the engine only logs it, as Unity does.</summary>
+	protected string Thrown;
 
 	public void Dispose()
 	{
 		Engine.Clear();
 		Directory.Delete(Application.persistentDataPath, true);
+		Assert.Null(Thrown);
 	}
 
 	protected static void Run(float seconds)
