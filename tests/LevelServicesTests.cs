@@ -19,19 +19,18 @@ public class LevelServicesTests : Play
 
 		PhysicMaterial impact = Scenes.Material<PhysicMaterial>("PhysicsMaterials/Impact");
 		effects.InstantiateEffect(impact, new Vector3(1, 2, 3), Vector3.up, null);
-		Transform shown = System.Array.Find(Resources.FindObjectsOfTypeAll<Transform>(), t => t.name.StartsWith("Impact_") && t.gameObject.activeInHierarchy && t.name.EndsWith("(Clone)"));
-		Assert.True(shown.position == new Vector3(1, 2, 3));
+		Assert.True(Assert.Single(Shown("Impact")).position == new Vector3(1, 2, 3));
 		Assert.Equal(9, effects.Effects.Find(e => e.PMaterial.name == "Impact").Pool.Count);
 		effects.InstantiateEffect(null, Vector3.zero, Vector3.up, null);
 
 		Run(3.1f);
-		Assert.Equal(0, Shown("Impact"));
+		Assert.Equal(0, Shown("Impact").Length);
 		Assert.Equal(10, effects.Effects.Find(e => e.PMaterial.name == "Impact").Pool.Count);
 
 		effects.InstantiateEffect(impact, Vector3.zero, Vector3.up, null);
 		effects.InstantiateEffect(Scenes.Material<PhysicMaterial>("PhysicsMaterials/Gore"), Vector3.zero, Vector3.up, null);
 		effects.PutAllBack();
-		Assert.Equal(0, Shown("Impact") + Shown("Gore"));
+		Assert.Equal(0, Shown("Impact").Length + Shown("Gore").Length);
 	}
 
 	[Fact]

@@ -66,8 +66,8 @@ public abstract class Play : IDisposable
 	}
 
 	/// <summary>How many effects of a kind are out of their pool.</summary>
-	protected static int Shown(string effect)
+	protected static Transform[] Shown(string effect)
 	{
-		return Array.FindAll(Resources.FindObjectsOfTypeAll<Transform>(), t => t.name.StartsWith(effect + "_") && t.name.EndsWith("(Clone)") && t.gameObject.activeInHierarchy).Length;
+		return Array.FindAll(Resources.FindObjectsOfTypeAll<Transform>(), t => t.name.StartsWith(effect + "_") && t.name.EndsWith("(Clone)") && t.gameObject.activeInHierarchy);
 	}
 }

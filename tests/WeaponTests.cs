@@ -46,8 +46,8 @@ public class WeaponTests : Play
 		Assert.True(stats.Hits >= 1);
 		Assert.Equal(trigger, weapon.GetComponent<Animator>().LastTrigger);
 		Assert.Equal("Shot", weapon.GetComponent<AudioSource>().LastPlayed.name);
-		Assert.True(Shown("Impact") >= 1);
-		Assert.Equal(rounds, Shown("MuzzleFlash"));
+		Assert.True(Shown("Impact").Length >= 1);
+		Assert.Equal(rounds, Shown("MuzzleFlash").Length);
 	}
 
 	[Fact]

@@ -53,7 +53,7 @@ public class ZombieTests : Play
 		Zombie_Arm arm = zombie.GetComponentInChildren<Zombie_Arm>();
 		arm.Hit(221);
 		Assert.True(arm.transform.localScale.x < 0.001f);
-		Assert.Equal(1, Shown("Gore"));
+		Assert.Equal(1, Shown("Gore").Length);
 
 		// Below that the roll decides, but a sniper rifle takes the part off every time.
 		zombie = FarZombie();
