@@ -35,7 +35,8 @@ namespace UnityEngine
                 if (c.Frame < Time.frameCount && c.Ready()) World.Step(c);
             World.Coroutines.RemoveAll(c => c.Done);
 
-            foreach (NavMeshAgent agent in World.Find<NavMeshAgent>(false)) agent.Move(Time.deltaTime);
+            foreach (Behaviour b in behaviours)
+                if (b is NavMeshAgent agent) agent.Move(Time.deltaTime);
             Physics.CheckTriggers();
 
             foreach (Object o in World.Pending.ToArray()) World.DestroyNow(o);
