@@ -540,6 +540,7 @@ public partial class NewAI : Singleton<NewAI>
 				agent.Resume();
 			}
 			agent.speed = 0.5f;
+			SetCrawlTarget();
 			SetNewAIState(null, Crawl, null);
 		}
 

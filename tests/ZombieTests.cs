@@ -86,6 +86,11 @@ public class ZombieTests : Play
 		Run(2f);
 		Assert.Equal(NewAI.AIUnitState.Crawl, State(zombie));
 		Assert.True(zombie.GetUnit().CanShootSecondLeg);
+
+		// The crawler heads for its target wherever it goes.
+		Level.Player.transform.position = new Vector3(6, 1.7f, -4);
+		Engine.Frame(Frame);
+		Assert.Equal(Level.Player.transform.position, zombie.GetComponent<NavMeshAgent>().destination);
 		legs[1].Hit(1);
 		Assert.Equal(0, zombie.GetUnit().LegsCount);
 	}
