@@ -248,7 +248,8 @@ public static class Scenes
 		GameObject root = Inactive("Zombie", null, typeof(Animator), typeof(NavMeshAgent), typeof(SphereCollider), typeof(AudioPlayer));
 		root.transform.position = position;
 		root.transform.rotation = Quaternion.LookRotation(lookAt - position);
-		root.GetComponent<SphereCollider>().center = new Vector3(0, 0.25f, 0);
+		// Init makes the root collider solid with radius 0.5: it sits below the legs, so no part is behind it.
+		root.GetComponent<SphereCollider>().center = new Vector3(0, -0.25f, 0);
 		GameObject hips = new GameObject("Hips");
 		hips.transform.SetParent(root.transform, false);
 		GameObject body = new GameObject("Body");

@@ -51,6 +51,23 @@ public class WeaponTests : Play
 	}
 
 	[Fact]
+	public void AShotAtALegHitsTheLeg()
+	{
+		AI_Agent_Enemy zombie = Scenes.Zombie(new Vector3(0, 0, 2.4f), Vector3.zero);
+		Transform leg = zombie.GetComponentInChildren<Zombie_Leg>().transform;
+		Level.Player.transform.rotation = Quaternion.LookRotation(leg.position - Level.Player.transform.position);
+		WeaponPistol pistol = Arm<WeaponPistol>(Level, ShopManager.IAPid.defaultLightWeapon);
+		int health = zombie.Health;
+
+		pistol.Fire();
+		Engine.Frame(Frame);
+
+		Assert.Equal(health - 3 * pistol.BaseDamage, zombie.Health);
+		Assert.Equal(1, StatisticsManager.GetInstance().Hits);
+		Assert.Equal(1, StatisticsManager.GetInstance().LegShots);
+	}
+
+	[Fact]
 	public void DoublePistolsAlternateMuzzles()
 	{
 		WeaponPistolDouble pistols = Arm<WeaponPistolDouble>(Level, ShopManager.IAPid.weapon_p_beretta92d);
