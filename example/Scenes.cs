@@ -149,6 +149,8 @@ public static class Scenes
 		};
 		GameObject userInfo = row("UserInfo"), login = row("LoginTip"), logout = row("LogoutTip");
 		GameObject achievements = row("Achievements"), arena = row("ArenaTop"), players = row("PlayersTop");
+		// The signed-in rows wait for sign-in.
+		foreach (GameObject signedIn in new[] { logout, achievements, arena, players }) signedIn.SetActive(false);
 		GameObject rank = UI("Rank", userInfo.transform, typeof(RankIcon));
 		rank.GetComponent<RankIcon>().Ranks = new[] { new Sprite { name = "Rank0" }, new Sprite { name = "Rank1" }, new Sprite { name = "Rank2" } };
 

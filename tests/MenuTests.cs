@@ -24,6 +24,7 @@ public class MenuTests : Play
 		Online();
 		PlayerDataManager.PlayerName = PlayerId;
 		PlayerDataManager.XP = 2500;
+		Assert.False(Menu.Login.LogoutTip.activeSelf || Menu.Login.AchievementsButton.activeSelf || Menu.Login.ArenaTop.activeSelf || Menu.Login.PlayersTop.activeSelf);
 
 		Menu.Login.LoginLogout();
 		Engine.Frame(Frame);
