@@ -324,6 +324,8 @@ public static class Scenes
 		GameObject probes = new GameObject("LightProbes");
 		level.Probes = probes.AddComponent<LightProbeFromNavmesh>();
 		probes.GetComponent<BoxCollider>().enabled = false;
+		// Spawn points stand on the floor, not on the ceiling layer.
+		level.Probes.GenerateCelling = false;
 		level.Probes.GenerateGO();
 
 		for (int i = 0; i < zombies; i++)
