@@ -75,11 +75,11 @@ public class WeaponMashineGun : Weapon
 
     protected override void LoadAmmoIntoClip(int count, int AmmoDecrement)
     {
-        // A partly full clip is only topped up to ClipSize, and the reserve cost is capped at that
-        // gap: ClipSize 30 with Clip 12 gives count 18.
+        // A partly full clip takes no more than the gap to ClipSize or the rounds on offer, and the
+        // reserve cost is capped at that: ClipSize 30 with Clip 12 and Ammo 100 gives count 18.
         if (Clip > 0)
         {
-            count = ClipSize - Clip;
+            count = Mathf.Min(ClipSize - Clip, count);
             AmmoDecrement = Mathf.Min(count, AmmoDecrement);
         }
 

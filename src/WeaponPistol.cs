@@ -62,10 +62,10 @@ public class WeaponPistol : Weapon
 
     protected override void LoadAmmoIntoClip(int count, int AmmoDecrement)
     {
-         // A partly full clip is topped up to ClipSize, and the reserve cost is capped at the gap.
+         // A partly full clip is topped up toward ClipSize, and the reserve cost is capped at the gap.
          if (Clip > 0)
         {
-            count = ClipSize - Clip;
+            count = Mathf.Min(ClipSize - Clip, count);
             AmmoDecrement = Mathf.Min(count, AmmoDecrement);
         }
 

@@ -71,11 +71,11 @@ public class WeaponPistolDouble : Weapon
 
     protected override void LoadAmmoIntoClip(int count, int AmmoDecrement)
     {
-        // A partly full clip is only topped up to ClipSize, and the reserve cost is capped at that
-        // gap.
+        // A partly full clip is only topped up toward ClipSize, and the reserve cost is capped at
+        // that gap.
         if (Clip > 0)
         {
-            count = ClipSize - Clip;
+            count = Mathf.Min(ClipSize - Clip, count);
             AmmoDecrement = Mathf.Min(count, AmmoDecrement);
         }
 

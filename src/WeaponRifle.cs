@@ -61,11 +61,11 @@ public class WeaponRifle : Weapon
 
     protected override void LoadAmmoIntoClip(int count, int AmmoDecrement)
     {
-         // With rounds left, only the gap to ClipSize is filled, and the reserve cost is capped at
-         // that gap.
+         // With rounds left, no more than the gap to ClipSize is filled, and the reserve cost is
+         // capped at what is filled.
          if (Clip > 0)
         {
-            count = ClipSize - Clip;
+            count = Mathf.Min(ClipSize - Clip, count);
             AmmoDecrement = Mathf.Min(count, AmmoDecrement);
         }
 

@@ -77,11 +77,11 @@ public class WeaponSubMashineGun : Weapon
 
     protected override void LoadAmmoIntoClip(int count, int AmmoDecrement)
     {
-        // With rounds left, only the gap to ClipSize is filled, and the reserve cost is capped at
-        // that gap.
+        // With rounds left, no more than the gap to ClipSize is filled, and the reserve cost is
+        // capped at what is filled.
         if (Clip > 0)
         {
-            count = ClipSize - Clip;
+            count = Mathf.Min(ClipSize - Clip, count);
             AmmoDecrement = Mathf.Min(count, AmmoDecrement);
         }
 
@@ -108,9 +108,9 @@ public class WeaponSubMashineGun : Weapon
             MuzzleFlashShow(SecondaryMuzzle);
         }
         AnimatorChange("Fire");
-        // With TwoHands a call spends two rounds but raises Shots by one.
+        // With TwoHands a call spends two rounds, or the last one, but raises Shots by one.
         Clip--;
-        if (TwoHands) Clip--;
+        if (TwoHands && Clip > 0) Clip--;
 
         StatisticsManager.GetInstance().Shots++;
     }

@@ -172,6 +172,42 @@ public class WeaponTests : Play
 		Assert.Equal(0, pistol.Ammo);
 	}
 
+	[Theory]
+	[InlineData(typeof(WeaponPistol), ShopManager.IAPid.defaultLightWeapon)]
+	[InlineData(typeof(WeaponPistolDouble), ShopManager.IAPid.weapon_p_beretta92d)]
+	[InlineData(typeof(WeaponRifle), ShopManager.IAPid.defaultHeavyWeapon)]
+	[InlineData(typeof(WeaponSubMashineGun), ShopManager.IAPid.weapon_smg_mp5)]
+	[InlineData(typeof(WeaponMashineGun), ShopManager.IAPid.weapon_mg_hk21)]
+	[InlineData(typeof(WeaponSniperRifle), ShopManager.IAPid.weapon_sr_l96a1)]
+	public void APartlyFullClipTakesOnlyWhatTheReserveHolds(System.Type type, ShopManager.IAPid sku)
+	{
+		Weapon weapon = Arm(Level, type, sku);
+		weapon.CollectableClipID = 1;
+		weapon.Clip = 2;
+		weapon.Ammo = 1;
+
+		weapon.Reload();
+		weapon.SendMessage("ReloadDone");
+
+		Assert.Equal(3, weapon.Clip);
+		Assert.Equal(0, weapon.Ammo);
+	}
+
+	[Fact]
+	public void TwoHandsFireTheLastRoundAndReload()
+	{
+		WeaponSubMashineGun smg = Arm<WeaponSubMashineGun>(Level, ShopManager.IAPid.weapon_smg_mp5);
+		smg.TwoHands = true;
+		smg.SecondaryMuzzle = smg.transform;
+		smg.Clip = 1;
+
+		smg.Fire();
+		Engine.Frame(Frame);
+
+		Assert.Equal(0, smg.Clip);
+		Assert.True(smg.Reloading);
+	}
+
 	[Fact]
 	public void MedkitHealsAndReloadsFromItsReserve()
 	{
