@@ -21,7 +21,7 @@ public partial class NewAI : Singleton<NewAI>
 			AIUnits.Add(null);
 		}
 		AIEnemies.RemoveAll((AIUnit query) => query.go == null);
-		int num = AIUnits.FindLastIndex((AIUnit query) => query.go == null);
+		int num = AIUnits.FindLastIndex((AIUnit query) => query == null || query.go == null);
 		// Only slots above 0 are reused, so index 0 is never handed to an enemy.
 		if (num > 0)
 		{
@@ -36,7 +36,7 @@ public partial class NewAI : Singleton<NewAI>
 
 	public void RemoveEnemyUnit(GameObject unit)
 	{
-		AIUnits.RemoveAll((AIUnit query) => query.go == unit);
+		AIUnits.RemoveAll((AIUnit query) => query != null && query.go == unit);
 		AIEnemies.RemoveAll((AIUnit query) => query.go == unit);
 	}
 
@@ -46,7 +46,7 @@ public partial class NewAI : Singleton<NewAI>
 		{
 			AIUnits.Add(null);
 		}
-		int num = AIUnits.FindLastIndex((AIUnit query) => query.go == null);
+		int num = AIUnits.FindLastIndex((AIUnit query) => query == null || query.go == null);
 		if (num > 0)
 		{
 			AIUnits[num] = new AIUnit(unit, unit.GetComponent<Animator>(), unit.GetComponent<NavMeshAgent>(), unit.GetComponent<AI_Agent>(), unit.GetComponent<AudioPlayer>());
@@ -76,7 +76,7 @@ public partial class NewAI : Singleton<NewAI>
 	{
 		for (int i = 0; i < AIUnits.Count; i++)
 		{
-			if (AIUnits[i].go != null && (bool)AIUnits[i].anim && AIUnits[i].agent != null && AIUnits[i].aiAgent != null && AIUnits[i].go != null && (bool)AIUnits[i].go.activeSelf)
+			if (AIUnits[i] != null && AIUnits[i].go != null && (bool)AIUnits[i].anim && AIUnits[i].agent != null && AIUnits[i].aiAgent != null && AIUnits[i].go != null && (bool)AIUnits[i].go.activeSelf)
 			{
 				// Each frame a unit runs its current action first, then every detector, then at
 				// most one decision.

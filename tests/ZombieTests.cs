@@ -256,6 +256,20 @@ public class ZombieTests : Play
 	}
 
 	[Fact]
+	public void EnemiesAwakeBeforeThePlayerStillRun()
+	{
+		Engine.Clear();
+		Scenes.Services(out GameObject loader);
+		new GameObject("NewAI").AddComponent<NewAI>();
+
+		AI_Agent_Enemy first = FarZombie(), second = FarZombie();
+		Assert.Equal(new[] { 1, 2 }, new[] { first.NewAIid, second.NewAIid });
+		Run(5.1f);
+
+		Assert.Equal(NewAI.AIUnitState.Walk, State(first));
+	}
+
+	[Fact]
 	public void AnAttackHurtsTheTargetInRange()
 	{
 		AI_Agent_Enemy zombie = Scenes.Zombie(new Vector3(0, 0, 2), Vector3.zero);
