@@ -853,6 +853,7 @@ public partial class NewAI : Singleton<NewAI>
 		public void AIOff()
 		{
 			Detectors.Clear();
+			aiAgent.OnTargetChanged -= SetChaseTarget;
 			OnStateEnter = null;
 			OnStateExit = null;
 			SetNewAIState(null, null, null);
@@ -1012,10 +1013,15 @@ public partial class NewAI : Singleton<NewAI>
 				{
 					WanderIterator = 0;
 				}
-				// Draws again until the waypoint differs from the previous one.
-				while (WanderTarget == null || WanderTarget == WanderLastTarget)
+				// Draws again until the waypoint differs from the previous one, unless it is the only
+				// one; a patrol steps on to the next.
+				while (WanderTarget == null || (WanderTarget == WanderLastTarget && aiAgent.Waypoints.Count > 1))
 				{
 					WanderTarget = aiAgent.Waypoints[(!aiAgent.Patrol) ? Utils.RandomRange(0, aiAgent.Waypoints.Count - 1) : WanderIterator];
+					if (aiAgent.Patrol && WanderTarget == WanderLastTarget)
+					{
+						WanderIterator = (WanderIterator + 1) % aiAgent.Waypoints.Count;
+					}
 				}
 				WanderLastTarget = WanderTarget;
 				Wander(WanderTarget.position);
@@ -1061,10 +1067,6 @@ public partial class NewAI : Singleton<NewAI>
 			{
 				return;
 			}
-			if (aiAgent.Patrol && WanderT == 0f)
-			{
-				WanderIterator++;
-			}
 			// WanderT rises by elapsed seconds from 0 to 1, so the turn takes about one second.
 			if (WanderT < 1f)
 			{
@@ -1074,6 +1076,10 @@ public partial class NewAI : Singleton<NewAI>
 			}
 			WanderT = 0f;
 			WanderArrived = false;
+			if (aiAgent.Patrol)
+			{
+				WanderIterator++;
+			}
 			AIDecision = SetIdle;
 		}
 	}

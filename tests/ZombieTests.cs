@@ -186,6 +186,35 @@ public class ZombieTests : Play
 		Assert.Equal(NewAI.AIUnitState.Chase, State(zombie));
 	}
 
+	[Fact]
+	public void APatrolStepsOnOnceAndALoneWaypointIsWalkedAgain()
+	{
+		GameObject[] points = { new GameObject("A"), new GameObject("B"), new GameObject("C") };
+		for (int i = 0; i < points.Length; i++) points[i].transform.position = new Vector3(30, 0, 30 + i);
+		AI_Agent_Enemy zombie = Scenes.Zombie(new Vector3(30, 0, 29.5f), new Vector3(30, 0, 40));
+		zombie.Patrol = true;
+		zombie.Waypoints.AddRange(System.Array.ConvertAll(points, p => p.transform));
+		zombie.GetUnit().SetWalk();
+
+		// The game pauses, as a dialogue does, on the frame the patrol reaches a waypoint.
+		for (int i = 0; i < 120 && zombie.transform.position != points[0].transform.position; i++) Engine.Frame(Frame);
+		Time.timeScale = 0f;
+		Engine.Frame(Frame);
+		Time.timeScale = 1f;
+		Run(8.5f);
+		Assert.True(points[1].transform.position == zombie.transform.position);
+
+		Object.DestroyImmediate(zombie.gameObject);
+
+		// A single waypoint is walked to again after each idle.
+		zombie = Scenes.Zombie(new Vector3(30, 0, 29.5f), new Vector3(30, 0, 40));
+		zombie.Waypoints.Add(points[0].transform);
+		zombie.GetUnit().SetWalk();
+		Run(16f);
+		Assert.True(points[0].transform.position == zombie.transform.position);
+		Assert.Equal(NewAI.AIUnitState.Idle, State(zombie));
+	}
+
 	[Theory]
 	[InlineData(7f, true)]
 	[InlineData(8f, false)]
