@@ -84,7 +84,8 @@ public class Achievement_Unlocker : Singleton<Achievement_Unlocker> {
 				Debug.Log("Unable to find " + Name + " id");
 				continue;
 			}
-			AllAchievement.Add(new Achievement(Name, Parser.InnerText, false));
+			// The kill achievements count kills, so they take steps instead of unlocking at once.
+			AllAchievement.Add(new Achievement(Name, Parser.InnerText, Name >= AchievementList.achievement_killer && Name <= AchievementList.achievement_ironhanded));
 		}
 	}
 

@@ -46,8 +46,11 @@ public class LevelServicesTests : Play
 
 		GooglePlayConnection.Instance.connect();
 		unlocker.UnlockAchievement(Achievement_Unlocker.AchievementList.achievement_headshot);
+		StatisticsManager.GetInstance().Kills = 3;
 		unlocker.CheckAllAchievements();
-		Assert.Equal(new[] { "CgkIzd2EAIQAA", "CgkIzd2EAIQBg", "CgkIzd2EAIQBw", "CgkIzd2EAIQCA" }, GooglePlayManager.Instance.UnlockedAchievements);
+		Assert.Equal(new[] { "CgkIzd2EAIQAA" }, GooglePlayManager.Instance.UnlockedAchievements);
+		Assert.Equal(3, GooglePlayManager.Instance.AchievementSteps["CgkIzd2EAIQBg"]);
+		Assert.Equal(3, GooglePlayManager.Instance.AchievementSteps["CgkIzd2EAIQCA"]);
 	}
 
 	[Fact]
