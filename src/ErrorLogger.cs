@@ -50,13 +50,14 @@ public class ErrorLogger : Singleton<ErrorLogger>
             {
                 sender = string.Empty;
             }
+            HasError = true;
         }
         else if (type == LogType.Error || type == LogType.Warning || type == LogType.Log)
         {
             if (!logString.Contains("[EGL]") && !logString.Contains("GLSL"))
             {
                 sender = type.ToString();
-                HasError = true;
+                HasError = type != LogType.Log;
             }
         }
 

@@ -113,6 +113,8 @@ public class LevelServicesTests : Play
 	{
 		new GameObject("ErrorLogger").AddComponent<ErrorLogger>();
 
+		Debug.Log("EffectManager Loaded 6 physics materials");
+		Assert.Empty(AndroidMessage.Shown);
 		Debug.LogError("Boom");
 
 		AndroidDialog offer = Assert.IsType<AndroidDialog>(Assert.Single(AndroidMessage.Shown));
@@ -127,16 +129,17 @@ public class LevelServicesTests : Play
 	{
 		new GameObject("ErrorLogger").AddComponent<ErrorLogger>();
 
+		Debug.Log("Ready");
 		Debug.LogException(new System.Exception("red color broke"));
 		Thrown = null;
-		Debug.LogError("Boom");
 		Debug.LogError("After");
 
 		string[] lines = File.ReadAllLines(Path.Combine(Application.persistentDataPath, "Log.csv"));
 		Assert.Equal(4, lines.Length);
 		Assert.Equal("\"\",\"\",\"\",\"\"", lines[0]);
 		Assert.EndsWith("\",\"1.0\",\"Desktop\",\"" + SystemInfo.deviceModel + " " + SystemInfo.operatingSystem + "\"", lines[1]);
-		Assert.EndsWith("\",\"Exception:\",\"red color broke\",\"\"", lines[2]);
-		Assert.EndsWith("\",\"Error\",\"Boom\",\"\"", lines[3]);
+		Assert.EndsWith("\",\"Log\",\"Ready\",\"\"", lines[2]);
+		Assert.EndsWith("\",\"Exception:\",\"red color broke\",\"\"", lines[3]);
+		Assert.Single(AndroidMessage.Shown);
 	}
 }
