@@ -157,13 +157,15 @@ public class LightProbeFromNavmesh : MonoBehaviour
 	{
 		boxCollider = GetComponent<BoxCollider>();
 
-		// Min picks the lower face even if the box size is negative.
-		minX = Mathf.Min(transform.position.x + boxCollider.center.x + boxCollider.size.x / 2, transform.position.x + boxCollider.center.x - boxCollider.size.x / 2);
-		minZ = Mathf.Min(transform.position.z + boxCollider.center.z + boxCollider.size.z / 2, transform.position.z + boxCollider.center.z - boxCollider.size.z / 2);
+		// Min picks the lower face even if the box size is negative. Probe positions are local to
+		// this object, as Indoor's are.
+		minX = Mathf.Min(boxCollider.center.x + boxCollider.size.x / 2, boxCollider.center.x - boxCollider.size.x / 2);
+		minZ = Mathf.Min(boxCollider.center.z + boxCollider.size.z / 2, boxCollider.center.z - boxCollider.size.z / 2);
 
-		// The cell count is floored: size 20 with threshold 8 gives 2 cells of 10 each.
-		int ix = (int)(boxCollider.size.x / EdgeSplitThreshold);
-		int iz = (int)(boxCollider.size.z / EdgeSplitThreshold);
+		// The cell count is floored, to no less than 1: size 20 with threshold 8 gives 2 cells of 10
+		// each.
+		int ix = Mathf.Max(1, (int)(boxCollider.size.x / EdgeSplitThreshold));
+		int iz = Mathf.Max(1, (int)(boxCollider.size.z / EdgeSplitThreshold));
 
 		float distancex = boxCollider.size.x / ix;
 		float distancez = boxCollider.size.z / iz;
@@ -429,17 +431,11 @@ public class LightProbeFromNavmesh : MonoBehaviour
 						Vector3 edgePoint2 = Vertices[(int)Edges[i].y];
 						//Split put probe on it's position + floor level.
 						
-						float minX = Mathf.Min(edgePoint1.x, edgePoint2.x);
-						float maxX = Mathf.Max(edgePoint1.x, edgePoint2.x);
-						float minY = Mathf.Min(edgePoint1.y, edgePoint2.y);
-						float maxY = Mathf.Max(edgePoint1.y, edgePoint2.y);
-						float minZ = Mathf.Min(edgePoint1.z, edgePoint2.z);
-						float maxZ = Mathf.Max(edgePoint1.z, edgePoint2.z);
-						
-						// Each axis is stepped from its own minimum toward its own maximum.
-						float deltaX = minX + ((maxX - minX) / SplitsPerEdge * j);
-						float deltaY = minY + ((maxY - minY) / SplitsPerEdge * j);
-						float deltaZ = minZ + ((maxZ - minZ) / SplitsPerEdge * j);
+						// Each axis is stepped from the first vertex toward the second, so the points stay
+						// on the edge.
+						float deltaX = edgePoint1.x + ((edgePoint2.x - edgePoint1.x) / SplitsPerEdge * j);
+						float deltaY = edgePoint1.y + ((edgePoint2.y - edgePoint1.y) / SplitsPerEdge * j);
+						float deltaZ = edgePoint1.z + ((edgePoint2.z - edgePoint1.z) / SplitsPerEdge * j);
 						
 						Vector3 edgeMiddle = new Vector3(deltaX, deltaY, deltaZ);
 						

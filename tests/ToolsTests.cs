@@ -115,6 +115,12 @@ public class ToolsTests : Play
 		Assert.Equal(24, probes.GetComponent<LightProbeGroup>().probePositions.Length);
 		Assert.Contains(new Vector3(-10, 0.1f, -10), probes.GetComponent<LightProbeGroup>().probePositions);
 
+		// Split along the other diagonal, the points stay on it.
+		NavMesh.Baked.indices = new[] { 0, 1, 3, 1, 2, 3 };
+		probes.Generate();
+		Assert.Contains(probes.GetComponent<LightProbeGroup>().probePositions, p => Mathf.Abs(p.x - 10f / 3) < 0.01f && Mathf.Abs(p.z + 10f / 3) < 0.01f);
+		NavMesh.Baked.indices = new[] { 0, 1, 2, 0, 2, 3 };
+
 		probes.GenerateGO();
 		probes.GenerateGO();
 		GameObject[] points = GameObject.FindGameObjectsWithTag("SpawnPoint");
@@ -155,5 +161,14 @@ public class ToolsTests : Play
 		probes.Generate();
 		Assert.Equal(27, probes.ProbesCount);
 		Assert.Contains(new Vector3(10, 0.3f, 10), probes.GetComponent<LightProbeGroup>().probePositions);
+
+		// Moved off the origin, with a side under the threshold: one cell across it, in local positions.
+		probes.GenerateMiddle = false;
+		probes.transform.position = new Vector3(5, 0, 5);
+		probes.GetComponent<BoxCollider>().size = new Vector3(4, 4, 20);
+		probes.Generate();
+		Assert.Equal(12, probes.ProbesCount);
+		Assert.Contains(new Vector3(-2, 0.1f, -10), probes.GetComponent<LightProbeGroup>().probePositions);
+		Assert.Contains(new Vector3(2, 0.5f, 10), probes.GetComponent<LightProbeGroup>().probePositions);
 	}
 }
