@@ -53,13 +53,13 @@ public class ShopUI : MonoBehaviour
                     ShowLoadingError = true;
                     AndroidMessage.Create("Error loading.", ShopManager.GetInstance().ErrorMessage);
                     PlayServices.GetInstance().HideLoader();
-                    StopCoroutine(LoadShop());
+                    yield break;
                 }
 
                 if (timer > 60)
                 {
                     PlayServices.GetInstance().HideLoader();
-                    StopCoroutine(LoadShop());
+                    yield break;
                 }
                 yield return null;
 

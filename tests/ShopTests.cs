@@ -73,6 +73,12 @@ public class ShopTests : Play
 		Assert.False(Menu.Loader.activeSelf);
 		Assert.False(ShopManager.GetInstance().Loaded);
 		Assert.False(Menu.Shop.ToShow[0].activeSelf);
+
+		// The failed load has stopped: a minute on, another loader stays up.
+		Run(60f);
+		Menu.PlayServices.ShowLoader("Receiving player data...");
+		Engine.Frame(Frame);
+		Assert.True(Menu.Loader.activeSelf);
 	}
 
 	[Fact]
