@@ -52,11 +52,12 @@ public class LoginManager : MonoBehaviour {
 		PlayerDataManager.Exterminatus ();
 	}
 
-	void OnDestroy() {
+	void OnDisable() {
 
 
 		GooglePlayConnection.ActionPlayerConnected -= Connected;
 		GooglePlayConnection.ActionPlayerDisconnected -= Disconnected;
+		GooglePlayManager.ActionLeaderboardsLoaded -= OnLeaderBoardsLoaded;
 		
 		PlayerDataManager.UpdatePlayer -= UpdatePlayer;
 
@@ -150,12 +151,15 @@ public class LoginManager : MonoBehaviour {
 
 			if(PlayerDataManager.XP > PlayerScore || PlayerDataManager.Arena > ArenaScore)
 			{
-				PlayerScore = PlayerDataManager.XP;
-				ArenaScore = PlayerDataManager.Arena;
+				PlayerScore = Mathf.Max(PlayerDataManager.XP, PlayerScore);
+				ArenaScore = Mathf.Max(PlayerDataManager.Arena, ArenaScore);
 
 				PlayServices.GetInstance().PostScore(PlayerScore, PlayServices.LeaderboardId.PlayersTop);
 				PlayServices.GetInstance().PostScore(ArenaScore, PlayServices.LeaderboardId.ArenaTop);
 				if(Icon != null) Icon.Value = StatisticsManager.GetInstance().GetLevelByXP(PlayerScore);
+
+				PlayerDataManager.XP = PlayerScore;
+				PlayerDataManager.Arena = ArenaScore;
 			}
 			else
 			{

@@ -47,6 +47,16 @@ public class MenuTests : Play
 		Engine.Frame(Frame);
 		Assert.Equal(40, PlayerDataManager.Arena);
 		Assert.Equal(2500, PlayerDataManager.XP);
+
+		// A better local XP goes up while the better arena score on the board still comes down.
+		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
+		PlayerDataManager.XP = 3000;
+		GooglePlayManager.Instance.SubmitScoreById(PlayServices.GetInstance().GetLeaderboardId(PlayServices.LeaderboardId.ArenaTop), 60);
+		Menu.Login.LoginLogout();
+		Engine.Frame(Frame);
+		Assert.Equal(3000, Board(PlayServices.LeaderboardId.PlayersTop).GetScore(1, GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL).score);
+		Assert.Equal(60, PlayerDataManager.Arena);
 	}
 
 	[Fact]
@@ -82,11 +92,15 @@ public class MenuTests : Play
 		string prefs = Path.Combine(Application.persistentDataPath, "prefs.txt");
 		File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\t2500\t", "\t999999\t"));
 		Online();
+		// The menu is hidden and shown again, as the shop does, before the check.
+		Menu.Login.gameObject.SetActive(false);
+		Menu.Login.gameObject.SetActive(true);
 
 		Menu.Login.LoginLogout();
 		Engine.Frame(Frame);
 
 		Assert.Equal("Cheating detected! Have fun!", Menu.MessageBox.Message.text);
+		Assert.Single(Log, l => l.StartsWith("Analytics event Misc Cheating"));
 		Assert.True(Menu.MessageBox.Box.activeSelf);
 		Assert.Equal(0, PlayerDataManager.XP);
 	}
