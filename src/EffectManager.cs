@@ -62,7 +62,7 @@ public class EffectManager : Singleton<EffectManager>
             if (reference != null)
             {
                 int poolsize = System.Convert.ToInt32(reference.name.Split('_')[1]);
-                float scale = System.Convert.ToSingle(reference.name.Split('_')[2]);
+                float scale = System.Convert.ToSingle(reference.name.Split('_')[2], System.Globalization.CultureInfo.InvariantCulture);
                 Effects.Add(new EffectPooled(_pm as PhysicMaterial, reference, poolsize, scale));
             }
         }

@@ -32,21 +32,21 @@ public class VersionInfo : MonoBehaviour
         packagename = info.packageName;
         version.text = "v" + info.versionName + " build " + info.versionCode;
         if(Application.internetReachability!=NetworkReachability.NotReachable)
-            StartCoroutine(VersionCheck(Convert.ToSingle(info.versionName)));
+            StartCoroutine(VersionCheck(new Version(info.versionName)));
     }
 
-    IEnumerator VersionCheck(float currentversion)
+    IEnumerator VersionCheck(Version currentversion)
     {
             WWW playmarketsite = new WWW("https://play.google.com/store/apps/details?id=" + packagename);
             yield return playmarketsite;
-            string versionnumber = Regex.Match(Regex.Match(playmarketsite.text, @"softwareVersion.{1,10}</div>").Value, @"\d+\.\d+").Value;
+            string versionnumber = Regex.Match(Regex.Match(playmarketsite.text, @"softwareVersion.{1,10}</div>").Value, @"\d+(\.\d+)+").Value;
 
             Debug.Log("Current version is " + currentversion);
             Debug.Log("Available version is " + versionnumber);
 
             if (versionnumber.Length > 0)
             {
-                if (Convert.ToSingle(versionnumber) - currentversion > Mathf.Epsilon)
+                if (new Version(versionnumber) > currentversion)
                 {
                     Debug.Log("Update needed");
                     AndroidDialog dialog = AndroidDialog.Create("Update available", "Please update app via Google Play", "Update", "Cancel");
@@ -57,6 +57,7 @@ public class VersionInfo : MonoBehaviour
             {
                 Debug.Log("Cannot parse version number " + Regex.Match(playmarketsite.text, @"softwareVersion.{1,10}</div>").Value);
             }
+            playmarketsite.Dispose();
     }
     private void onDialogClose(AndroidDialogResult result)
     {

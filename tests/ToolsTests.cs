@@ -21,12 +21,13 @@ public class ToolsTests : Play
 		store.BeginGetContext(result =>
 		{
 			HttpListenerContext context = store.EndGetContext(result);
-			byte[] page = System.Text.Encoding.UTF8.GetBytes("<div itemprop=\"softwareVersion\"> 1.5 </div>");
+			byte[] page = System.Text.Encoding.UTF8.GetBytes("<div itemprop=\"softwareVersion\"> 1.10 </div>");
 			context.Response.OutputStream.Write(page, 0, page.Length);
 			context.Response.Close();
 		}, null);
 		Environment.SetEnvironmentVariable("WWW_HOST", "http://127.0.0.1:" + port);
 		Online();
+		AndroidAppInfoLoader.Package.versionName = "1.9.2";
 		StringWriter console = new StringWriter();
 		TextWriter original = Console.Out;
 		Console.SetOut(console);
@@ -40,7 +41,7 @@ public class ToolsTests : Play
 				Thread.Sleep(10);
 			}
 
-			Assert.Equal("v1.0 build 1", label.GetComponent<Text>().text);
+			Assert.Equal("v1.9.2 build 1", label.GetComponent<Text>().text);
 			AndroidDialog update = Assert.IsType<AndroidDialog>(Assert.Single(AndroidMessage.Shown));
 			Assert.Equal("Update available", update.title);
 			update.Answer(AndroidDialogResult.YES);
@@ -49,6 +50,7 @@ public class ToolsTests : Play
 		finally
 		{
 			Console.SetOut(original);
+			AndroidAppInfoLoader.Package.versionName = "1.0";
 			Environment.SetEnvironmentVariable("WWW_HOST", null);
 			store.Close();
 		}

@@ -278,7 +278,7 @@ namespace UnityEngine
 
     /// <summary>A real HTTP GET in the background; text is empty on failure. The environment setting
     /// WWW_HOST (for instance http://127.0.0.1:8080) sends every request to that host instead.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -303,6 +303,8 @@ namespace UnityEngine
                 isDone = true;
             });
         }
+
+        public void Dispose() { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
