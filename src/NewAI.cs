@@ -21,13 +21,13 @@ public partial class NewAI : Singleton<NewAI>
 			AIUnits.Add(null);
 		}
 		AIEnemies.RemoveAll((AIUnit query) => query.go == null);
-		int num = AIUnits.FindLastIndex((AIUnit query) => query == null || query.go == null);
+		int slot = AIUnits.FindLastIndex((AIUnit query) => query == null || query.go == null);
 		// Only slots above 0 are reused, so index 0 is never handed to an enemy.
-		if (num > 0)
+		if (slot > 0)
 		{
-			AIUnits[num] = new AIUnit(unit, unit.GetComponent<Animator>(), unit.GetComponent<NavMeshAgent>(), unit.GetComponent<AI_Agent>(), unit.GetComponent<AudioPlayer>());
-			AIEnemies.Add(AIUnits[num]);
-			return num;
+			AIUnits[slot] = new AIUnit(unit, unit.GetComponent<Animator>(), unit.GetComponent<NavMeshAgent>(), unit.GetComponent<AI_Agent>(), unit.GetComponent<AudioPlayer>());
+			AIEnemies.Add(AIUnits[slot]);
+			return slot;
 		}
 		AIUnits.Add(new AIUnit(unit, unit.GetComponent<Animator>(), unit.GetComponent<NavMeshAgent>(), unit.GetComponent<AI_Agent>(), unit.GetComponent<AudioPlayer>()));
 		AIEnemies.Add(AIUnits[AIUnits.Count - 1]);
@@ -46,11 +46,11 @@ public partial class NewAI : Singleton<NewAI>
 		{
 			AIUnits.Add(null);
 		}
-		int num = AIUnits.FindLastIndex((AIUnit query) => query == null || query.go == null);
-		if (num > 0)
+		int slot = AIUnits.FindLastIndex((AIUnit query) => query == null || query.go == null);
+		if (slot > 0)
 		{
-			AIUnits[num] = new AIUnit(unit, unit.GetComponent<Animator>(), unit.GetComponent<NavMeshAgent>(), unit.GetComponent<AI_Agent>(), unit.GetComponent<AudioPlayer>());
-			return num;
+			AIUnits[slot] = new AIUnit(unit, unit.GetComponent<Animator>(), unit.GetComponent<NavMeshAgent>(), unit.GetComponent<AI_Agent>(), unit.GetComponent<AudioPlayer>());
+			return slot;
 		}
 		AIUnits.Add(new AIUnit(unit, unit.GetComponent<Animator>(), unit.GetComponent<NavMeshAgent>(), unit.GetComponent<AI_Agent>(), unit.GetComponent<AudioPlayer>()));
 		return AIUnits.Count - 1;
@@ -76,7 +76,7 @@ public partial class NewAI : Singleton<NewAI>
 	{
 		for (int i = 0; i < AIUnits.Count; i++)
 		{
-			if (AIUnits[i] != null && AIUnits[i].go != null && (bool)AIUnits[i].anim && AIUnits[i].agent != null && AIUnits[i].aiAgent != null && AIUnits[i].go != null && (bool)AIUnits[i].go.activeSelf)
+			if (AIUnits[i] != null && AIUnits[i].go != null && AIUnits[i].anim != null && AIUnits[i].agent != null && AIUnits[i].aiAgent != null && AIUnits[i].go.activeSelf)
 			{
 				// Each frame a unit runs its current action first, then every detector, then at
 				// most one decision.

@@ -300,9 +300,9 @@ public partial class NewAI : Singleton<NewAI>
 			// OnStateEnter is replaced before AIAction is set and OnStateExit after it. The
 			// outgoing action therefore gets the previous state's exit handler, and the incoming
 			// one gets the new enter handler.
-			OnStateEnter = OnEnterMethod ?? new OnStateEnterDelegate(OnEnterGeneric);
+			OnStateEnter = OnEnterMethod ?? OnEnterGeneric;
 			AIAction = OnUpdateMethod;
-			OnStateExit = OnExitMethod ?? new OnStateExitDelegate(OnExitGeneric);
+			OnStateExit = OnExitMethod ?? OnExitGeneric;
 		}
 
 		public void CrossFade(int hash, float length, string name = "")
@@ -318,14 +318,14 @@ public partial class NewAI : Singleton<NewAI>
 		{
 			// One random index picks both the clip and its length, so the timers match the chosen
 			// clip. A null length array leaves the previous length in place.
-			int num = Utils.RandomRange(0, hash.Length - 1);
+			int index = Utils.RandomRange(0, hash.Length - 1);
 			if (anim != null)
 			{
-				anim.CrossFade(hash[num], 0.1f);
+				anim.CrossFade(hash[index], 0.1f);
 			}
 			if (length != null)
 			{
-				CurrentAnimationLenght = length[num];
+				CurrentAnimationLenght = length[index];
 			}
 		}
 
@@ -386,7 +386,8 @@ public partial class NewAI : Singleton<NewAI>
 			{
 				// The look vector is flattened so the unit only turns around the vertical axis. A
 				// zero vector gives no direction and is skipped.
-				if ((AttackLookPos = AttackTarget.transform.position - go.transform.position).y != 0f)
+				AttackLookPos = AttackTarget.transform.position - go.transform.position;
+				if (AttackLookPos.y != 0f)
 				{
 					AttackLookPos.y = 0f;
 				}
@@ -786,8 +787,8 @@ public partial class NewAI : Singleton<NewAI>
 				AllClips.Find((AnimationClip query) => query.name == "Attack2").length
 			};
 			FallDownLenght = AllClips.Find((AnimationClip query) => query.name == "FallDown").length;
-			EatIntroLenght = ((!(Mathf.Abs(EatIntroLenght) > Mathf.Epsilon)) ? AllClips.Find((AnimationClip query) => query.name == "EatIntro").length : EatIntroLenght);
-			DieCrawlLenght = ((!(Mathf.Abs(DieCrawlLenght) > Mathf.Epsilon)) ? AllClips.Find((AnimationClip query) => query.name == "DieCrawl").length : DieCrawlLenght);
+			EatIntroLenght = (Mathf.Abs(EatIntroLenght) > Mathf.Epsilon) ? EatIntroLenght : AllClips.Find((AnimationClip query) => query.name == "EatIntro").length;
+			DieCrawlLenght = (Mathf.Abs(DieCrawlLenght) > Mathf.Epsilon) ? DieCrawlLenght : AllClips.Find((AnimationClip query) => query.name == "DieCrawl").length;
 			agent.angularSpeed = 720f;
 			// Sizes are divided by the scale so the agent keeps a world size of 0.3 by 1.5. With a
 			// scale x of 2, the values become 0.15 and 0.75.
@@ -901,9 +902,9 @@ public partial class NewAI : Singleton<NewAI>
 				{
 					// eulerAngles.y lies between 0 and 360, so the cone is tested at both ends. An
 					// Angle of 90 gives a half-angle of 45 and matches below 45 or above 315.
-					float num = Mathf.Abs(Quaternion.FromToRotation(DetectorForward, DetectorTargetPosition - DetectorAgentPosition).eulerAngles.y);
-					float num2 = aiAgent.FieldsOfView[i].Angle / 2f;
-					if (num < num2 || num > 360f - num2)
+					float angle = Mathf.Abs(Quaternion.FromToRotation(DetectorForward, DetectorTargetPosition - DetectorAgentPosition).eulerAngles.y);
+					float halfAngle = aiAgent.FieldsOfView[i].Angle / 2f;
+					if (angle < halfAngle || angle > 360f - halfAngle)
 					{
 						Found();
 					}
