@@ -74,9 +74,8 @@ public class Achievement_Unlocker : Singleton<Achievement_Unlocker> {
 
 	void LoadAchievements () {
 		
-		foreach (var value in System.Enum.GetValues(typeof (AchievementList))) 
+		foreach (AchievementList Name in System.Enum.GetValues(typeof (AchievementList))) 
 		{
-			AchievementList Name = (AchievementList)(int) System.Enum.ToObject(typeof(AchievementList), value);
 			XmlNode Parser = PlayServices.GetInstance().resources.Find (delegate(XmlNode query) { return query.Attributes["name"].Value.Contains(Name.ToString());});
 			
 			if(Parser == null)

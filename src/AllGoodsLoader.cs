@@ -70,7 +70,7 @@ public class AllGoodsLoader : MonoBehaviour {
 
         foreach (ShopItem s in Goods)
         {
-            GameObject g = Instantiate(Template) as GameObject;
+            GameObject g = Instantiate(Template);
             g.transform.SetParent(transform);
             g.transform.localScale = Vector3.one;
             g.SetActive(true);
@@ -92,7 +92,7 @@ public class AllGoodsLoader : MonoBehaviour {
             Equip.SetActive(s.isPurchased);
 
             //setup 3d for shop
-            GameObject Weapon3D = Instantiate(s.Root3D) as GameObject;
+            GameObject Weapon3D = Instantiate(s.Root3D);
             s.weapon = Weapon3D.GetComponent<Weapon>();
             Weapon3D.GetComponent<Weapon>().enabled = false;
             Weapon3D.transform.position = Vector3.zero;

@@ -57,8 +57,7 @@ public class EffectManager : Singleton<EffectManager>
         Effects.Clear();
         foreach (Object _pm in PM)
         {
-            Object temp = _pm;
-            GameObject reference = EP.Find(query => query.name.Contains(temp.name)) as GameObject;
+            GameObject reference = EP.Find(query => query.name.Contains(_pm.name)) as GameObject;
             if (reference != null)
             {
                 int poolsize = System.Convert.ToInt32(reference.name.Split('_')[1]);

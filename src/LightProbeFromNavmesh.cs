@@ -424,7 +424,7 @@ public class LightProbeFromNavmesh : MonoBehaviour
 					// Places SplitsPerEdge - 1 interior points. Length 20 with threshold 8 gives 2
 					// splits and one point at the middle; edges shorter than twice the threshold
 					// get none.
-					for (int j = 1; j <= (int)(SplitsPerEdge - 1); j++)                    
+					for (int j = 1; j <= SplitsPerEdge - 1; j++)                    
 					{
 						//take edge vertices
 						Vector3 edgePoint1 = Vertices[(int)Edges[i].x];

@@ -16,7 +16,7 @@ public class Weapon_Medkit : Weapon
         // An existing link is kept, and only a missing one is looked up among the parents.
         Player = this.Player ?? GetComponentInParent<Agent_Human>();
         // Used as the amount healed per use, not as damage.
-        BaseDamage = (int)100;
+        BaseDamage = 100;
     }
 
     public override void CalculateWeaponParameters()
@@ -59,7 +59,7 @@ public class Weapon_Medkit : Weapon
         // If the link was not found earlier, the lookup is retried before Player is used.
         if (Player == null) Init();
 
-        (Camera.main as Component).SendMessage("PlaySound", "Medkit_use");
+        Camera.main.SendMessage("PlaySound", "Medkit_use");
 
         // At or above BaseHealth each use adds 20 with no cap, so repeated uses stack.
         if (Player.Health >= Player.BaseHealth)
@@ -72,7 +72,7 @@ public class Weapon_Medkit : Weapon
         {
             // This is capped at BaseHealth, so Health 90 of 100 rises only to 100, and a heal from
             // below never overheals.
-            Player.Health = Mathf.Clamp(Player.Health + (int)BaseDamage, 0, Player.BaseHealth);
+            Player.Health = Mathf.Clamp(Player.Health + BaseDamage, 0, Player.BaseHealth);
         }
     }
 }
