@@ -76,15 +76,15 @@ public class Achievement_Unlocker : Singleton<Achievement_Unlocker> {
 		
 		foreach (AchievementList Name in System.Enum.GetValues(typeof (AchievementList))) 
 		{
-			XmlNode Parser = PlayServices.GetInstance().resources.Find (delegate(XmlNode query) { return query.Attributes["name"].Value.Contains(Name.ToString());});
+			XmlNode Resource = PlayServices.GetInstance().resources.Find (delegate(XmlNode query) { return query.Attributes["name"].Value.Contains(Name.ToString());});
 			
-			if(Parser == null)
+			if(Resource == null)
 			{
 				Debug.Log("Unable to find " + Name + " id");
 				continue;
 			}
 			// The kill achievements count kills, so they take steps instead of unlocking at once.
-			AllAchievement.Add(new Achievement(Name, Parser.InnerText, Name >= AchievementList.achievement_killer && Name <= AchievementList.achievement_ironhanded));
+			AllAchievement.Add(new Achievement(Name, Resource.InnerText, Name >= AchievementList.achievement_killer && Name <= AchievementList.achievement_ironhanded));
 		}
 	}
 

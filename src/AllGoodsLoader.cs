@@ -58,10 +58,10 @@ public class AllGoodsLoader : MonoBehaviour {
                 GoodsSKU.Add(s.ToString());
 
         Resources.LoadAll("Weapons");
-        var root = Resources.FindObjectsOfTypeAll<Weapon>();
+        var weapons = Resources.FindObjectsOfTypeAll<Weapon>();
         foreach (string s in GoodsSKU)
         {
-            foreach (Weapon weapon in root)
+            foreach (Weapon weapon in weapons)
                 if (weapon.GoogleIAPKey.ToString() == s)
                 {
                     Goods.Add(new ShopItem(s, weapon.WeaponShopIcon, weapon.WeaponIcon, Singleton<ShopManager>.GetInstance().CheckIAP(s), weapon.gameObject, weapon));
@@ -174,8 +174,8 @@ public class AllGoodsLoader : MonoBehaviour {
 
 	public float GetZSize(GameObject WeaponObject)
 	{
-		Vector3 c = WeaponObject.GetComponent<BoxCollider>().size;
-		return Mathf.Max(c.x, c.y, c.z);
+		Vector3 size = WeaponObject.GetComponent<BoxCollider>().size;
+		return Mathf.Max(size.x, size.y, size.z);
 	}
 
     void Update()

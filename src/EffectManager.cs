@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class EffectManager : Singleton<EffectManager>
 {
-    private const string d = "EffectManager ";
+    private const string TAG = "EffectManager ";
 
     [System.Serializable]
     public class EffectPooled
@@ -49,10 +49,10 @@ public class EffectManager : Singleton<EffectManager>
         List<Object> EP = new List<Object>();
 
         PM.AddRange(Resources.LoadAll("PhysicsMaterials"));
-        Debug.Log(d + "Loaded " + PM.Count + " physics materials");
+        Debug.Log(TAG + "Loaded " + PM.Count + " physics materials");
 
         EP.AddRange(Resources.LoadAll("Effects"));
-        Debug.Log(d + "Loaded " + EP.Count + " effect prefabs");
+        Debug.Log(TAG + "Loaded " + EP.Count + " effect prefabs");
 
         Effects.Clear();
         foreach (Object _pm in PM)
@@ -138,7 +138,7 @@ public class EffectManager : Singleton<EffectManager>
 
     public void PutAllBack()
     {
-        Debug.Log(d + "Cleanup " + EffectsInLevel.Count + " Effects");
+        Debug.Log(TAG + "Cleanup " + EffectsInLevel.Count + " Effects");
         StopAllCoroutines();
 
         for (int i = 0; i < EffectsInLevel.Count; i++)

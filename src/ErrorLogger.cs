@@ -88,10 +88,10 @@ public class ErrorLogger : Singleton<ErrorLogger>
 
     public void SendLog()
     {
-        string[] response = File.ReadAllLines(Application.persistentDataPath + "/Log.csv");
+        string[] lines = File.ReadAllLines(Application.persistentDataPath + "/Log.csv");
         string body = "I have an Error - see my log below:<br /> \r\n<br /> \r\n";
 
-        foreach (string line in response)
+        foreach (string line in lines)
         {
             body += line + lineEnding;
         }
@@ -100,8 +100,8 @@ public class ErrorLogger : Singleton<ErrorLogger>
         Application.Quit();
     }
 
-    private void WriteLog(string a, string b, string c, string d)
+    private void WriteLog(string time, string source, string message, string stackTrace)
     {
-        SW.WriteLine("\"" + a + separator + b + separator + c + separator + d + "\"");
+        SW.WriteLine(quote + time + separator + source + separator + message + separator + stackTrace + quote);
     }
 }

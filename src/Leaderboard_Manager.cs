@@ -30,11 +30,11 @@ public class Leaderboard_Manager : MonoBehaviour {
 
 		foreach(Transform child in transform )
 		{
-			var parser = child.GetComponent<GPGRow>();
-			Rows.Add(parser);
-			Colors.Add(parser.Position.gameObject.GetComponent<SetUIColor>());
-			Colors.Add(parser.Name.gameObject.GetComponent<SetUIColor>());
-			Colors.Add(parser.Score.gameObject.GetComponent<SetUIColor>());
+			var row = child.GetComponent<GPGRow>();
+			Rows.Add(row);
+			Colors.Add(row.Position.gameObject.GetComponent<SetUIColor>());
+			Colors.Add(row.Name.gameObject.GetComponent<SetUIColor>());
+			Colors.Add(row.Score.gameObject.GetComponent<SetUIColor>());
 		}
 	}
 

@@ -9,16 +9,16 @@ public class VersionInfo : MonoBehaviour
 	public Text version;
     string packagename = string.Empty;
 
-    static bool FirstRun = false;
+    static bool HasRun = false;
 	void Start () 
 	{
-        if (FirstRun)
+        if (HasRun)
         {
             version.text = string.Empty;
             return;
         }
 
-        FirstRun = true;
+        HasRun = true;
 
         AndroidAppInfoLoader.ActionPacakgeInfoLoaded += OnPackageInfoLoaded;
         SA_Singleton<AndroidAppInfoLoader>.Instance.LoadPackageInfo();

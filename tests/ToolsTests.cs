@@ -13,7 +13,7 @@ public class ToolsTests : Play
 	[Fact]
 	public void VersionShowsThePackageAndOffersANewerOne()
 	{
-		typeof(VersionInfo).GetField("FirstRun", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		typeof(VersionInfo).GetField("HasRun", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		HttpListener store = new HttpListener();
 		int port = new System.Random().Next(20000, 60000);
 		store.Prefixes.Add("http://127.0.0.1:" + port + "/");
